@@ -1,0 +1,9 @@
+using UnityEngine;
+
+[System.Serializable]
+public class CarLights
+{
+    public CarLight frontLight;
+    public CarLight reverseLight;
+    public CarLight breakeLight;
+}

@@ -1,0 +1,9 @@
+using System;
+
+[Serializable]
+public class FrontWheels
+{
+    public bool useMotor;
+    public Wheel FrontLeft;
+    public Wheel FrontRight;
+}
