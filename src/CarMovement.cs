@@ -342,7 +342,7 @@ public class CarMovement : MonoBehaviour
         }
 
         ModernDashboard.instance.setGear(currentGear >= 0 ? (currentGear+1) : currentGear);
-        lights.reverseLight.statusChange(currentGear == -1 ? StatusChange.on : StatusChange.off);
+        lights.reverseLight.statusChange(currentGear == -1 ? StatusChange.On : StatusChange.Off);
     }
 
     IEnumerator wheelSkid(Wheel wheel)

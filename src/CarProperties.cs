@@ -231,7 +231,7 @@ public class CarProperties : MonoBehaviour {
         GameObject rearRight = Instantiate(rim.rim, carMovement.wheels.rearWheels.RearRight.wheelTransform);
         rearRight.transform.localPosition = Vector3.zero;
         rearRight.transform.localEulerAngles = Vector3.up * 180;
-        carMovement.wheels.setRadius(rimList[1].radius);
+        carMovement.wheels.setRadius(rim.radius);
         activeRim = rim;
     }
     public void UseRim(Rim rim) {

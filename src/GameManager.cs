@@ -595,7 +595,7 @@ public class LevelCompleted {
     public Image icon;
     public float waitingTime;
 
-    public IEnumerator Init(string mode, int reward, Sprite ico, GameManager.CompletedEvent _event, bool autoHide = true) {
+    public IEnumerator Init(string mode, int reward, Sprite ico, GameManager.CompletedEvent _event = null, bool autoHide = true) {
         Debug.Log("Level Completed: " + mode + " Reward: " + reward);
 
         SoundManager.instance.PlayComplete();
