@@ -78,7 +78,7 @@ public static class SceneBuilders
         for (int i = 0; i < 3; i++)
             engines.Add(new Engine { id = "engine" + i, price = enginePrices[i], torque = torques[i], image = Sprite("EngineIcon" + i), gear = new Gear { ReverseGearRatio = 4, GearboxGearRatio = new List<float> { 4, 2.5f, 1.8f, 1.4f, 1.1f }, LastGearRatio = 3.5f } });
 
-        CarProperties properties = Add<CarProperties>(car);
+        CarProperties properties = car.AddComponent<CarProperties>();
         properties.carId = CarId;
         properties.bodyMesh = bodyMesh;
         Color[] colors = { Color.white, Color.red, Color.blue };
@@ -97,7 +97,7 @@ public static class SceneBuilders
         properties.suspensionList.Add(new Suspension { id = "suspension0", price = 0, frontSuspensionHeight = 0.15f, rearSuspensionHeight = 0.15f, carId = CarId, image = Sprite("SuspensionIcon0") });
         properties.suspensionList.Add(new Suspension { id = "suspension1", price = 4000, air = true, frontSuspensionHeight = 0.15f, rearSuspensionHeight = 0.15f, carId = CarId, image = Sprite("SuspensionIcon1") });
 
-        CarMovement movement = Add<CarMovement>(car);
+        CarMovement movement = car.AddComponent<CarMovement>();
         movement.gameMode = gamePlay ? GameMode.GamePlay : GameMode.Menu;
         movement.skidMark = skidMark;
         movement.wheels = wheels;
@@ -502,13 +502,6 @@ public static class SceneBuilders
         BoxCollider box = obj.AddComponent<BoxCollider>();
         box.center = center;
         box.size = size;
-    }
-
-    static T Add<T>(GameObject obj) where T : Component
-    {
-        // RequireComponent may have added it already.
-        T component = obj.GetComponent<T>();
-        return component != null ? component : obj.AddComponent<T>();
     }
 
     static Shader StandardShader()
