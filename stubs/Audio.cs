@@ -25,11 +25,6 @@ namespace UnityEngine
             isPlaying = false;
         }
 
-        public void PlayOneShot(AudioClip clip)
-        {
-            isPlaying = true;
-        }
-
         public void PlayOneShot(AudioClip clip, float volumeScale)
         {
             isPlaying = true;

@@ -26,10 +26,8 @@ namespace UnityEngine
             set { owner.name = value; }
         }
 
-        public bool CompareTag(string tag) { return owner.tag == tag; }
         public Component GetComponent(Type type) { return owner.GetComponent(type); }
         public T GetComponent<T>() { return owner.GetComponent<T>(); }
-        public T[] GetComponents<T>() { return owner.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return owner.GetComponentInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
         public void SendMessage(string methodName, object value = null) { owner.SendMessage(methodName, value); }
@@ -52,7 +50,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled { get { return live; } }
     }
 
     public class MonoBehaviour : Behaviour

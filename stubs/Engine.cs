@@ -311,7 +311,6 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float time { get { return (float)timeD; } }
-        public static float unscaledTime { get { return (float)unscaledTimeD; } }
         public static int frameCount { get; private set; }
 
         public static float timeScale
@@ -351,28 +350,22 @@ namespace UnityEngine
     {
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
 
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
 
         // Host side: a key that goes down stays "down this frame" until the end of the next frame.
         public static void SetKey(KeyCode key, bool pressed)
         {
-            if (pressed)
-            {
-                if (held.Add(key))
-                    down.Add(key);
-            }
-            else if (held.Remove(key))
-                up.Add(key);
+            if (!pressed)
+                held.Remove(key);
+            else if (held.Add(key))
+                down.Add(key);
         }
 
         internal static void EndFrame()
         {
             down.Clear();
-            up.Clear();
         }
 
         internal static void Reset()
@@ -407,9 +400,7 @@ namespace UnityEngine
         public static void SetInt(string key, int value) { values[key] = value; }
         public static void SetFloat(string key, float value) { values[key] = value; }
         public static bool HasKey(string key) { return values.ContainsKey(key); }
-        public static void DeleteKey(string key) { values.Remove(key); }
         public static void DeleteAll() { values.Clear(); }
-        public static void Save() { }
     }
 
     public static class Application

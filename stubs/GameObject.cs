@@ -38,7 +38,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return ownTransform; } }
-        public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return activeSelfField; } }
 
         public bool activeInHierarchy
@@ -56,7 +55,6 @@ namespace UnityEngine
                 Engine.Propagate(this, !was);
         }
 
-        public bool CompareTag(string tag) { return this.tag == tag; }
 
         internal Component AddInternal(Type type)
         {
@@ -90,17 +88,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-
-        public T[] GetComponents<T>()
-        {
-            List<T> found = new List<T>();
-            foreach (Component c in components)
-            {
-                if (c is T t && !c.destroyed)
-                    found.Add(t);
-            }
-            return found.ToArray();
-        }
 
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {

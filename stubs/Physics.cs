@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine (physics): box raycasts, rigidbodies that move by their velocity, wheel colliders, collisions.
 namespace UnityEngine
 {
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+    public enum ForceMode { Acceleration }
 
     public struct RaycastHit
     {
@@ -10,17 +10,10 @@ namespace UnityEngine
         public Vector3 point;
 
         public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
     }
 
     public static class Physics
     {
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity)
-        {
-            RaycastHit hit;
-            return Raycast(origin, direction, out hit, maxDistance);
-        }
-
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity)
         {
             hitInfo = new RaycastHit();
@@ -108,16 +101,11 @@ namespace UnityEngine
         public float maxAngularVelocity = 7;
         public bool isKinematic;
         public Vector3 centerOfMass;
-        public float mass = 1;
 
-        public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
+        // ForceMode.Acceleration: the torque changes the angular velocity by torque * deltaTime.
+        public void AddRelativeTorque(Vector3 torque, ForceMode mode)
         {
-            Vector3 change = transform.rotation * torque;
-            if (mode == ForceMode.Force || mode == ForceMode.Acceleration)
-                change *= Time.deltaTime;
-            if (mode == ForceMode.Force || mode == ForceMode.Impulse)
-                change /= mass;
-            angularVelocity += change;
+            angularVelocity += transform.rotation * torque * Time.deltaTime;
             if (angularVelocity.magnitude > maxAngularVelocity)
                 angularVelocity = angularVelocity.normalized * maxAngularVelocity;
         }
@@ -125,19 +113,14 @@ namespace UnityEngine
 
     public struct WheelFrictionCurve
     {
-        public float extremumSlip;
         public float extremumValue;
-        public float asymptoteSlip;
         public float asymptoteValue;
         public float stiffness;
     }
 
     public struct WheelHit
     {
-        public Collider collider;
         public Vector3 point;
-        public Vector3 normal;
-        public float forwardSlip;
         public float sidewaysSlip;
     }
 
@@ -148,8 +131,8 @@ namespace UnityEngine
         public float motorTorque;
         public float brakeTorque;
         public float steerAngle;
-        public WheelFrictionCurve forwardFriction = new WheelFrictionCurve { extremumSlip = 0.4f, extremumValue = 1, asymptoteSlip = 0.8f, asymptoteValue = 0.5f, stiffness = 1 };
-        public WheelFrictionCurve sidewaysFriction = new WheelFrictionCurve { extremumSlip = 0.2f, extremumValue = 1, asymptoteSlip = 0.5f, asymptoteValue = 0.75f, stiffness = 1 };
+        public WheelFrictionCurve forwardFriction = new WheelFrictionCurve { extremumValue = 1, asymptoteValue = 0.5f, stiffness = 1 };
+        public WheelFrictionCurve sidewaysFriction = new WheelFrictionCurve { extremumValue = 1, asymptoteValue = 0.75f, stiffness = 1 };
         public bool isGrounded = true;
 
         public void GetWorldPose(out Vector3 pos, out Quaternion quat)
@@ -163,7 +146,6 @@ namespace UnityEngine
             Rigidbody body = attachedRigidbody;
             hit = new WheelHit();
             hit.point = transform.position - transform.up * radius;
-            hit.normal = transform.up;
             hit.sidewaysSlip = body != null ? Vector3.Dot(body.velocity, transform.right) : 0;
             return isGrounded;
         }
@@ -172,20 +154,12 @@ namespace UnityEngine
     public class Collision
     {
         public Collider collider;
-        public GameObject gameObject;
         public Transform transform;
-        public Rigidbody rigidbody;
-        public Vector3 relativeVelocity;
 
         public Collision(Collider other)
         {
             collider = other;
-            if (other != null)
-            {
-                gameObject = other.gameObject;
-                transform = other.transform;
-                rigidbody = other.attachedRigidbody;
-            }
+            transform = other != null ? other.transform : null;
         }
     }
 }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum HideFlags { None = 0, DontSave = 52, HideAndDontSave = 61 }
+    public enum HideFlags { None = 0, DontSave = 52 }
 
     public class Shader : Object
     {
@@ -60,11 +60,6 @@ namespace UnityEngine
         public void SetFloat(int nameID, float value)
         {
             floats[nameID] = value;
-        }
-
-        public void SetFloat(string name, float value)
-        {
-            SetFloat(Shader.PropertyToID(name), value);
         }
 
         public float GetFloat(int nameID)
@@ -137,10 +132,6 @@ namespace UnityEngine
             positions[index] = position;
         }
 
-        public Vector3 GetPosition(int index)
-        {
-            return positions[index];
-        }
     }
 
     public class Camera : Behaviour

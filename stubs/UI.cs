@@ -15,11 +15,6 @@ namespace UnityEngine.Events
             listeners.Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            listeners.Remove(call);
-        }
-
         public void RemoveAllListeners()
         {
             listeners.Clear();
@@ -55,7 +50,6 @@ namespace UnityEngine.UI
         }
 
         [NonSerialized] readonly ButtonClickedEvent clicked = new ButtonClickedEvent();
-        public bool interactable = true;
 
         public ButtonClickedEvent onClick { get { return clicked; } }
     }
