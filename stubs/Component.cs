@@ -49,7 +49,6 @@ namespace UnityEngine
                 Engine.Refresh(this);
             }
         }
-
     }
 
     public class MonoBehaviour : Behaviour

@@ -55,7 +55,6 @@ namespace UnityEngine
                 Engine.Propagate(this, !was);
         }
 
-
         internal Component AddInternal(Type type)
         {
             Component c = (Component)Activator.CreateInstance(type, true);

@@ -131,7 +131,6 @@ namespace UnityEngine
         {
             positions[index] = position;
         }
-
     }
 
     public class Camera : Behaviour

@@ -173,7 +173,6 @@ namespace UnityEngine
         }
 
         public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-
     }
 
     public sealed class RectTransform : Transform
