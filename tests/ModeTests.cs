@@ -197,4 +197,17 @@ public class ModeTests : GameTest
         Run(1);
         Assert.Equal(1000 + L.checkpoint.reward, PlayerPrefsManager.money);
     }
+
+    [Fact]
+    public void MinimapFollowsTheCarAndKeepsTheParkMarkerInReach()
+    {
+        Play(LevelType.Park);
+        foreach (Vector3 point in L.park.pointList)
+            At(point);
+        Transform pivot = GameManager.instance.gpsPivot, marker = GameObject.Find("ParkMarker").transform;
+        Assert.Equal(new Vector3(0, 50, 60), pivot.position);
+        Assert.Equal(new Vector2(6, 4), new Vector2(marker.position.x - pivot.position.x, marker.position.z - pivot.position.z));
+        At(new Vector3(0, 0, -40));
+        Assert.Equal(10, Vector3.Distance(new Vector3(marker.position.x, pivot.position.y, marker.position.z), pivot.position), 3);
+    }
 }
