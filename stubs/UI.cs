@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UI and events): UnityEvent, Text, Image and Button that keep their values.
+// Stand-in for the Unity engine (UI and events): UnityEvent, Text, Image, Button and Slider that keep their values.
 using System;
 using System.Collections.Generic;
 
@@ -24,6 +24,24 @@ namespace UnityEngine.Events
         {
             foreach (UnityAction call in listeners.ToArray())
                 call();
+        }
+    }
+
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    public class UnityEvent<T0>
+    {
+        [NonSerialized] readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
+
+        public void AddListener(UnityAction<T0> call)
+        {
+            listeners.Add(call);
+        }
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (UnityAction<T0> call in listeners.ToArray())
+                call(arg0);
         }
     }
 }
@@ -52,5 +70,29 @@ namespace UnityEngine.UI
         [NonSerialized] readonly ButtonClickedEvent clicked = new ButtonClickedEvent();
 
         public ButtonClickedEvent onClick { get { return clicked; } }
+    }
+
+    public class Slider : Behaviour
+    {
+        public class SliderEvent : Events.UnityEvent<float>
+        {
+        }
+
+        [NonSerialized] readonly SliderEvent changed = new SliderEvent();
+        float current;
+
+        public SliderEvent onValueChanged { get { return changed; } }
+
+        public float value
+        {
+            get { return current; }
+            set
+            {
+                if (current == value)
+                    return;
+                current = value;
+                changed.Invoke(value);
+            }
+        }
     }
 }
