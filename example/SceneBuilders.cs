@@ -76,7 +76,7 @@ public static class SceneBuilders
         List<Engine> engines = new List<Engine>();
         int[] torques = { 400, 600, 800 }, enginePrices = { 0, 5000, 12000 };
         for (int i = 0; i < 3; i++)
-            engines.Add(new Engine { id = "engine" + i, price = enginePrices[i], torque = torques[i], image = Sprite("EngineIcon" + i), gear = new Gear { ReverseGearRatio = 4, GearboxGearRatio = new List<float> { 4, 2.5f, 1.8f, 1.4f, 1.1f }, LastGearRatio = 3.5f } });
+            engines.Add(new Engine { id = "engine" + i, price = enginePrices[i], torque = torques[i], image = Sprite("EngineIcon" + i), gear = new Gear { ReverseGearRatio = 4, GearboxGearRatio = new List<float> { 4, 2.5f, 1.8f, 1.4f, 1.1f }, LastGearRatio = 6 } });
 
         CarProperties properties = car.AddComponent<CarProperties>();
         properties.carId = CarId;
@@ -170,7 +170,9 @@ public static class SceneBuilders
         events.useButton = Btn("UseButton", canvas, "USE");
         events.useButton.gameObject.SetActive(false);
         events.AirSuspension = Ui("AirSuspension", canvas, false);
-        events.AirSuspension.AddComponent<AirSuspension>();
+        AirSuspension air = events.AirSuspension.AddComponent<AirSuspension>();
+        Ui("FrontHeightSlider", events.AirSuspension.transform).AddComponent<Slider>().onValueChanged.AddListener(air.FrontHeightChanged);
+        Ui("RearHeightSlider", events.AirSuspension.transform).AddComponent<Slider>().onValueChanged.AddListener(air.RearHeightChanged);
         events.iconCar = Sprite("IconCar");
 
         GameObject item = Ui("ScrollViewItem", Prefabs());
@@ -337,6 +339,7 @@ public static class SceneBuilders
         Obj("GPSSystem").AddComponent<GPSSystem>().pivot = gpsPivot;
 
         GameObject playerCar = BuildCar(true);
+        Btn("CameraButton", canvas, "CAMERA").onClick.AddListener(playerCar.GetComponent<CarCameras>().CamChange);
         Transform aiRoot = Obj("AICars").transform;
         List<GameObject> aiCars = new List<GameObject>();
         for (int i = 0; i < 12; i++)

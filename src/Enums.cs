@@ -14,6 +14,6 @@ public enum GameMode { GamePlay, Menu }
 
 public enum CamLocation { Interior, Exterior }
 
-public enum LightStatus { On, Off }
+public enum LightStatus { Off, On }
 
 public enum StatusChange { On, Off, Toggle }

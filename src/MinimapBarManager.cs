@@ -36,7 +36,7 @@ public class MinimapBar
     public void SetValue(float value)
     {
         this.value = value;
-        fill.fillAmount = value;
+        fill.fillAmount = value / maxValue;
     }
 
     public float getValue

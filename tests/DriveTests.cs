@@ -103,7 +103,7 @@ public class DriveTests : GameTest
         Play(LevelType.FreeRide);
         CarCameras cams = Car.carCameras;
         CarCamera interior = cams.activeCam;
-        cams.CamChange();
+        Click("Canvas/CameraButton");
         Assert.Equal("Exterior", cams.activeCam.camName);
         Assert.True(Car.carSounds.Interior.mute);
         Assert.False(Car.carSounds.Exterior.mute);
@@ -119,13 +119,14 @@ public class DriveTests : GameTest
     {
         Play(LevelType.FreeRide);
         CarLight light = Car.lights.frontLight;
+        light.statusChange(StatusChange.Toggle);
+        Assert.True(Lit(light));
+        Assert.Equal(LightStatus.On, light.getStatus);
+        light.statusChange(StatusChange.Toggle);
+        Assert.False(Lit(light));
         light.statusChange(StatusChange.On);
         Assert.True(Lit(light));
         light.statusChange(StatusChange.Off);
-        Assert.False(Lit(light));
-        light.statusChange(StatusChange.Toggle);
-        Assert.True(Lit(light));
-        light.statusChange(StatusChange.Toggle);
         Assert.False(Lit(light));
     }
 
@@ -133,13 +134,13 @@ public class DriveTests : GameTest
     public void GearLadderAndReverseRules()
     {
         Play(LevelType.FreeRide);
-        Speed(28);
+        Speed(16);
         Assert.Equal("1", Gear);
-        Speed(29);
+        Speed(17);
         Assert.Equal("2", Gear);
-        Speed(29);
+        Speed(17);
         Assert.Equal("2", Gear);
-        Speed(28);
+        Speed(16);
         Assert.Equal("1", Gear);
         Key(KeyCode.DownArrow, true);
         Speed(1.5f);
@@ -190,9 +191,9 @@ public class DriveTests : GameTest
     {
         Play(LevelType.FreeRide);
         CarCameras cams = Car.carCameras;
-        cams.CamChange();
+        Click("Canvas/CameraButton");
         Frames(2);
-        cams.CamChange();
+        Click("Canvas/CameraButton");
         Run(2);
         Assert.Equal("Interior", cams.activeCam.camName);
         Assert.False(Car.carSounds.Interior.mute);

@@ -164,10 +164,12 @@ public class GarageTests : GameTest
     public void EngineBrakeAndHandlingItemsMoveTheStatBars()
     {
         OpenModification();
-        float gears = (1 / 4f + 1 / 2.5f + 1 / 1.8f + 1 / 1.4f + 1 / 1.1f) / 3.5f;
+        float gears = (1 / 4f + 1 / 2.5f + 1 / 1.8f + 1 / 1.4f + 1 / 1.1f) / 6;
         Assert.Equal(400 * 2 / 7000f, Bar("Acceleration"), 4);
         Assert.Equal(800 * 2.8f / 7000f, Bar("AccelerationLast"), 4);
         Assert.Equal(400 * gears / 400, Bar("MaxSpeed"), 4);
+        Assert.Equal(800 * gears / 400, Bar("MaxSpeedLast"), 4);
+        Assert.True(Bar("MaxSpeedLast") <= 1);
         Assert.Equal(1 / 2.5f, Bar("Handling"), 4);
         Assert.Equal(1500 / 4000f, Bar("Brake"), 4);
         Assert.Equal(3000 / 4000f, Bar("BrakeLast"), 4);
@@ -175,7 +177,7 @@ public class GarageTests : GameTest
         Press(Mod + "EngineButton");
         Pick(1);
         Assert.Equal(600 * 2 / 7000f, Bar("Acceleration"), 4);
-        Assert.True(Bar("MaxSpeed") >= 1);
+        Assert.Equal(600 * gears / 400, Bar("MaxSpeed"), 4);
         Press(Canvas + "BackButton");
         Press(Mod + "BrakeButton");
         Pick(1);
@@ -205,19 +207,18 @@ public class GarageTests : GameTest
         Assert.True(Active("AirSuspension"));
         Assert.Equal(Constants.SUSPENSION_HEIGHT.MAX, Front.suspensionDistance);
 
-        AirSuspension air = Obj(Canvas + "AirSuspension").GetComponent<AirSuspension>();
-        air.RearHeightChanged(0.5f);
+        Obj(Canvas + "AirSuspension/RearHeightSlider").GetComponent<Slider>().value = 0.5f;
         Assert.Equal(0.125f, Rear.suspensionDistance, 5);
         Assert.Equal(Constants.SUSPENSION_HEIGHT.MAX, Front.suspensionDistance, 5);
-        air.FrontHeightChanged(0);
-        Assert.Equal(Constants.SUSPENSION_HEIGHT.MIN, Front.suspensionDistance, 5);
+        Obj(Canvas + "AirSuspension/FrontHeightSlider").GetComponent<Slider>().value = 0.2f;
+        Assert.Equal(0.08f, Front.suspensionDistance, 5);
         Assert.Equal(0.125f, Rear.suspensionDistance, 5);
         Press(Canvas + "BackButton");
         Assert.False(Active("AirSuspension"));
 
         LoadGarage();
         Frames(1);
-        Assert.Equal(Constants.SUSPENSION_HEIGHT.MIN, Front.suspensionDistance, 5);
+        Assert.Equal(0.08f, Front.suspensionDistance, 5);
         Assert.Equal(0.125f, Rear.suspensionDistance, 5);
         Assert.Equal(Constants.SUSPENSION_HEIGHT.MAX, new Suspension { id = "suspension1", air = true, carId = "car2" }.airFrontHeight);
     }
