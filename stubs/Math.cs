@@ -127,6 +127,13 @@ namespace UnityEngine
 
         public static Quaternion Euler(Vector3 euler) { return Euler(euler.x, euler.y, euler.z); }
 
+        // Faces along forward with no roll (world up).
+        public static Quaternion LookRotation(Vector3 forward)
+        {
+            Vector3 f = forward.normalized;
+            return Euler((float)(-Math.Asin(f.y) * 180 / Math.PI), (float)(Math.Atan2(f.x, f.z) * 180 / Math.PI), 0);
+        }
+
         public Vector3 eulerAngles
         {
             get
