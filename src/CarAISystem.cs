@@ -279,7 +279,7 @@ public class CarAISystem : MonoBehaviour
         startYPos = transform.position.y;
 
         int strip = new int[] { -1, 1 }[Random.Range(0, 2)];
-        transform.eulerAngles = GameManager.instance.highwayMap.partGroup.TransformDirection(Vector3.forward);
+        transform.rotation = Quaternion.LookRotation(GameManager.instance.highwayMap.partGroup.TransformDirection(Vector3.forward));
         transform.eulerAngles += Vector3.up * (strip == -1 ? 180 : 0);
         int side = Random.Range(0, 2);
 
@@ -339,7 +339,7 @@ public class CarAISystem : MonoBehaviour
         // Clears old momentum; the car is then pushed 5 m/s forward once placed.
         myRb.velocity  = Vector3.zero;
         int strip = new int[] { -1, 1 }[Random.Range(0, 2)];
-        transform.eulerAngles = GameManager.instance.highwayMap.partGroup.TransformDirection(Vector3.forward);
+        transform.rotation = Quaternion.LookRotation(GameManager.instance.highwayMap.partGroup.TransformDirection(Vector3.forward));
         transform.eulerAngles += Vector3.up * (strip == -1 ? 180 : 0);
 
         int side = Random.Range(0, 2);
@@ -373,7 +373,7 @@ public class CarAISystem : MonoBehaviour
         }
         else
         {
-            transform.eulerAngles = GameManager.instance.highwayMap.partGroup.TransformDirection(Vector3.forward);
+            transform.rotation = Quaternion.LookRotation(GameManager.instance.highwayMap.partGroup.TransformDirection(Vector3.forward));
             int side0 = Random.Range(0, 2);
 
             if (side0.Equals(0))

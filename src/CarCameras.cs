@@ -109,8 +109,8 @@ public class CarCameras : MonoBehaviour
         activeCam.setPosition(prevCam.transform.localPosition);
         activeCam.setRotation(prevCam.transform.localRotation);
 
-        activeCam.transform.gameObject.SetActive(true);
         prevCam.transform.gameObject.SetActive(false);
+        activeCam.transform.gameObject.SetActive(true);
 
         while (true)
         {

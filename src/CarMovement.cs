@@ -56,6 +56,7 @@ public class CarMovement : MonoBehaviour
             else if (playerCar != this)
             {
                 Destroy(playerCar.gameObject);
+                playerCar = this;
             }
             carCameras = GetComponent<CarCameras>();
         }
@@ -132,7 +133,7 @@ public class CarMovement : MonoBehaviour
                         Time.timeScale = 1;
                         carHealth = 100;
                         MinimapBarManager.instance.health.SetValue(carHealth / 100 * MinimapBarManager.instance.health.maxValue);
-                        CarMovement.playerCar.transform.eulerAngles = GameManager.instance.highwayMap.partGroup.TransformDirection(Vector3.forward);
+                        CarMovement.playerCar.transform.rotation = Quaternion.LookRotation(GameManager.instance.highwayMap.partGroup.TransformDirection(Vector3.forward));
                         CarMovement.playerCar.carRb.velocity = Vector3.zero;
                     }
                     else

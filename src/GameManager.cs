@@ -51,7 +51,7 @@ public class GameManager : MonoBehaviour {
 
     public void Drift(bool collision = false) {
         if (driftScoreCompleted || collision || driftScoreText.color.Equals(Color.gray)) {
-            if (collision) {
+            if (collision && driftScoreText.gameObject.activeSelf) {
                 collided = true;
             }
             driftTime = 0;
@@ -572,7 +572,7 @@ public class HighwayMap {
             wrongWayTime -= Time.deltaTime;
 
             if (wrongWayTime <= 0) {
-                CarMovement.playerCar.transform.eulerAngles = partGroup.TransformDirection(Vector3.forward);
+                CarMovement.playerCar.transform.rotation = Quaternion.LookRotation(partGroup.TransformDirection(Vector3.forward));
                 CarMovement.playerCar.carRb.velocity = Vector3.zero;
             }
         } else {

@@ -110,7 +110,7 @@ public class Wheels
         this.frontWheels.FrontLeft.wheelCollider.sidewaysFriction = S_Fc;
         this.frontWheels.FrontRight.wheelCollider.sidewaysFriction = S_Fc;
 
-        if (this.handbrake)
+        if (this.handbrake || breakeForce > 0)
         {
             this.rearWheels.RearLeft.wheelCollider.brakeTorque = breakeForce * .1f;
         }

@@ -115,6 +115,7 @@ public class AITests : GameTest
         float x = ai.transform.position.x - SceneBuilders.HighwayPosition.x, z = ai.transform.position.z;
         bool back = ai.transform.forward.z < 0;
         Assert.True(System.Math.Abs(ai.transform.forward.z) > 0.99f && !(oneWay && back));
+        Assert.True(ai.transform.up == Vector3.up);
         float[] lanes = oneWay ? new float[] { -6, -2, 2, 6 } : back ? new float[] { -2, -6 } : new float[] { 2, 6 };
         Assert.Contains(lanes, l => System.Math.Abs(l - x) < 0.01f);
         Assert.InRange(z, 0, 500);
@@ -134,6 +135,10 @@ public class AITests : GameTest
             foreach (CarAISystem car in cars)
                 InLane(car, oneWay);
             Assert.True(oneWay || cars.Any(c => c.transform.forward.z < 0));
+            Run(3.1f);
+            cars[0].transform.position += Vector3.down * 3;
+            Frames(1);
+            InLane(cars[0], oneWay);
         }
 
         Run(3.1f);

@@ -51,6 +51,13 @@ public class DriveTests : GameTest
         Assert.True(Lit(Car.lights.reverseLight));
         Assert.False(Lit(Car.lights.breakeLight));
         Assert.Equal(-400, W(2).motorTorque);
+
+        // A second gameplay car takes the first one's place.
+        GameObject second = SceneBuilders.BuildCar(true);
+        second.SetActive(true);
+        Frames(1);
+        Assert.Same(second.GetComponent<CarMovement>(), Car);
+        Assert.Equal(-400, W(2).motorTorque);
     }
 
     [Fact]
@@ -63,7 +70,7 @@ public class DriveTests : GameTest
         Assert.Equal(-30, W(1).steerAngle);
         Assert.Equal(140, Car.carConfig.steeringWheelTrans.localEulerAngles.z, 3);
         Key(KeyCode.Space, true);
-        Frames(2);
+        Frames(1);
         Assert.Equal(150, W(2).brakeTorque);
         Assert.Equal(150, W(3).brakeTorque);
         Key(KeyCode.Space, false);
@@ -198,5 +205,9 @@ public class DriveTests : GameTest
         Assert.Equal("Interior", cams.activeCam.camName);
         Assert.False(Car.carSounds.Interior.mute);
         Assert.Equal(cams.activeCam.startPos, cams.activeCam.transform.localPosition);
+
+        cams.cameras.RemoveAt(1);
+        Click("Canvas/CameraButton");
+        Assert.True(cams.activeCam.camera.gameObject.activeSelf);
     }
 }

@@ -84,7 +84,7 @@ public class HighwayTests : GameTest
         Assert.Equal(180, Car.transform.eulerAngles.y, 3);
         Run(0.5f);
         Assert.False(Obj("Canvas/WrongWayText").activeSelf);
-        Assert.Equal(0, Car.transform.eulerAngles.y, 3);
+        Assert.True(Car.transform.eulerAngles == Vector3.zero);
         Assert.Equal(Vector3.zero, Car.carRb.velocity);
     }
 
@@ -202,8 +202,10 @@ public class HighwayTests : GameTest
         Run(1);
         Hit(50);
         Assert.True(Health < 0 && Offer);
+        Car.transform.eulerAngles = new Vector3(0, 30, 0);
         Answer("WatchButton");
         Assert.Equal(1, Health);
+        Assert.True(Car.transform.eulerAngles == Vector3.zero);
         Assert.Equal(Vector3.zero, Car.carRb.velocity);
         Run(1);
         Hit(50);

@@ -102,6 +102,8 @@ public class ModeTests : GameTest
         Assert.Equal(points / L.drift.driftScore, Score, 3);
         Assert.False(finish.activeSelf);
 
+        // A hit between drifts costs the next one nothing.
+        Car.gameObject.SendMessage("OnCollisionEnter", new Collision(Obj("AICars/AICar0").GetComponent<Collider>()));
         Slide(1);
         Run(2.7f);
         Assert.True(finish.activeSelf);
