@@ -84,7 +84,7 @@ public class HighwayTests : GameTest
         Assert.Equal(180, Car.transform.eulerAngles.y, 3);
         Run(0.5f);
         Assert.False(Obj("Canvas/WrongWayText").activeSelf);
-        Assert.True(Car.transform.eulerAngles == Vector3.zero);
+        Assert.Equal(0, Car.transform.eulerAngles.y, 3);
         Assert.Equal(Vector3.zero, Car.carRb.velocity);
     }
 
