@@ -303,7 +303,7 @@ public class CarMovement : MonoBehaviour
         interiorSpeedMeter.setSpeedValue(getSpeed);
 
         float _pitch = 0.3f;
-        _pitch += Mathf.Clamp(((float)interiorRpmMeter.getValue) * Mathf.Clamp(Mathf.Abs(Pedals.instance.getAudioValue), 0.1f, 1), 0, Mathf.Infinity);
+        _pitch += Mathf.Clamp(interiorRpmMeter.getValue * Mathf.Clamp(Mathf.Abs(Pedals.instance.getAudioValue), 0.1f, 1), 0, Mathf.Infinity);
         carSounds.getAudioSource(carCameras.activeCam.camLocation).pitch = _pitch;
     }
 
@@ -322,7 +322,7 @@ public class CarMovement : MonoBehaviour
         {
             currentGear = currentGear - 1;
         }
-        currentGear = Mathf.Clamp(currentGear, -1, (int)(carConfig.GearSettings.GearboxGearRatio.Count - 1));
+        currentGear = Mathf.Clamp(currentGear, -1, carConfig.GearSettings.GearboxGearRatio.Count - 1);
 
         currentGearMaxSpeed = 0;
         previousGearMaxSpeed = 0;

@@ -146,7 +146,7 @@ public class GameManager : MonoBehaviour {
         checkPoint.transform.position = LevelManager.instance.activeLevel.park.pointList[activePoint];
         checkPoint.SetActive(true);
 
-        GameObject parkPrefab = (LevelManager.instance.activeLevel.park.parkPrefab);
+        GameObject parkPrefab = LevelManager.instance.activeLevel.park.parkPrefab;
         GameObject parkObject = Instantiate(parkPrefab, null).transform.Find("PARK_AREA").gameObject;
         parkObject.SetActive(false);
         parkObject.GetComponent<FixedDistance>().center = gpsPivot;
@@ -177,7 +177,7 @@ public class GameManager : MonoBehaviour {
 
                 activePoint++;
 
-                MinimapBarManager.instance.score.SetValue((float)activePoint / (float)LevelManager.instance.activeLevel.park.pointList.Count * MinimapBarManager.instance.score.maxValue);
+                MinimapBarManager.instance.score.SetValue((float)activePoint / LevelManager.instance.activeLevel.park.pointList.Count * MinimapBarManager.instance.score.maxValue);
 
                 if (activePoint <= LevelManager.instance.activeLevel.park.pointList.Count - 1) {
                     checkPoint.transform.position = LevelManager.instance.activeLevel.park.pointList[activePoint];
@@ -256,7 +256,7 @@ public class GameManager : MonoBehaviour {
 
                 activePoint++;
 
-                MinimapBarManager.instance.score.SetValue((float)activePoint / (float)LevelManager.instance.activeLevel.checkpoint.pointList.Count * MinimapBarManager.instance.score.maxValue);
+                MinimapBarManager.instance.score.SetValue((float)activePoint / LevelManager.instance.activeLevel.checkpoint.pointList.Count * MinimapBarManager.instance.score.maxValue);
 
                 if (activePoint < LevelManager.instance.activeLevel.checkpoint.pointList.Count - 1) {
                     checkPoint.transform.position = LevelManager.instance.activeLevel.checkpoint.pointList[activePoint];
