@@ -25,10 +25,8 @@ public class AIRays {
                 return cache; 
             } else {
                 time = 0;
-                RaycastHit hit = new RaycastHit();
-                Physics.Raycast(FM.position, FM.TransformDirection(Vector3.forward), out hit);
-                cache = hit;
-                return hit;
+                Physics.Raycast(FM.position, FM.TransformDirection(Vector3.forward), out cache);
+                return cache;
             }
         }
     }
