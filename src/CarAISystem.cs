@@ -295,7 +295,7 @@ public class CarAISystem : MonoBehaviour
         }
         else
         {
-            transform.eulerAngles = Vector3.up * 0;
+            transform.eulerAngles = Vector3.zero;
             // One-way: all cars face yaw 0, shift two strips left, then pick one of four lanes;
             // width 4 gives offsets -6, -2, 2 or 6.
             transform.position -= transform.right * (GameManager.instance.highwayMap.stripWidth * 2);
