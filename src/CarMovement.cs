@@ -328,10 +328,10 @@ public class CarMovement : MonoBehaviour
         previousGearMaxSpeed = 0;
         if (currentGear >= 0)
         {
-            for (int _tmp = 0; _tmp <= currentGear; _tmp++)
+            for (int gear = 0; gear <= currentGear; gear++)
             {
-                currentGearMaxSpeed += (carConfig.EngineTorque / carConfig.GearSettings.GearboxGearRatio[_tmp]) / carConfig.GearSettings.LastGearRatio;
-                if (_tmp < currentGear)
+                currentGearMaxSpeed += (carConfig.EngineTorque / carConfig.GearSettings.GearboxGearRatio[gear]) / carConfig.GearSettings.LastGearRatio;
+                if (gear < currentGear)
                 {
                     previousGearMaxSpeed = currentGearMaxSpeed;
                 }
