@@ -160,15 +160,15 @@ public class GameManager : MonoBehaviour {
         int parkedAiCarCount = Random.Range(aiCarCount, 60);
 
         for (int i = 0; i < parkedAiCarCount; i++) {
-            Transform transform = aiParkPoints[Random.Range(0, aiParkPoints.Count)];
+            Transform parkPoint = aiParkPoints[Random.Range(0, aiParkPoints.Count)];
             int aiPrefabNo = Random.Range(0, aiCarPrefabs.Count);
 
-            GameObject _aiVehicle = Instantiate(aiCarPrefabs[aiPrefabNo], transform.position, transform.rotation);
+            GameObject _aiVehicle = Instantiate(aiCarPrefabs[aiPrefabNo], parkPoint.position, parkPoint.rotation);
             _aiVehicle.transform.localEulerAngles += Vector3.up * new[] { -1, 1 }[Random.Range(0, 2)] * 90;
             _aiVehicle.SetActive(true);
             _aiVehicle.GetComponent<CarAISystem>().parked = true;
             _aiVehicle.GetComponent<Rigidbody>().isKinematic = false;
-            aiParkPoints.Remove(transform);
+            aiParkPoints.Remove(parkPoint);
         }
 
         while (true) {
