@@ -357,9 +357,9 @@ public class CarAISystem : MonoBehaviour
             }
             else
             {
-                int side0 = Random.Range(0, 2);
+                int roadEnd = Random.Range(0, 2);
 
-                if (side0.Equals(0))
+                if (roadEnd.Equals(0))
                 {
                     // The other choice puts the car within the first two parts of the road.
                     transform.position = GameManager.instance.highwayMap.parts[0].TransformPoint(Vector3.right * Random.Range(0f, GameManager.instance.highwayMap.partLength * 2));
@@ -374,9 +374,9 @@ public class CarAISystem : MonoBehaviour
         else
         {
             transform.rotation = Quaternion.LookRotation(GameManager.instance.highwayMap.partGroup.TransformDirection(Vector3.forward));
-            int side0 = Random.Range(0, 2);
+            int roadEnd = Random.Range(0, 2);
 
-            if (side0.Equals(0))
+            if (roadEnd.Equals(0))
             {
                 transform.position = GameManager.instance.highwayMap.parts[0].TransformPoint(Vector3.right * Random.Range(0f, GameManager.instance.highwayMap.partLength * 2));
             }
